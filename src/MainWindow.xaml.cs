@@ -86,14 +86,13 @@ namespace ToTarGzConverter
 
 
         /// <summary>
-        /// Copies the form into config and returns false only when both the source and target paths
-        /// are missing.
+        /// Copies the form into config and returns false when the source or target path is missing.
         /// </summary>
         private bool setConfig()
         {
             UserInput.Clear();
 
-            if (!Exists(tb_inputPath.Text) && !Exists(tb_ouputPath.Text))
+            if (!Exists(tb_inputPath.Text) || !Exists(tb_ouputPath.Text))
             {
                 return false;
             }
@@ -169,7 +168,10 @@ namespace ToTarGzConverter
             foreach (string el in config.InputDirectories) { File.AppendAllText("info.txt", "\t|| " + el + "\n"); }
 
             // Logging runs first, so info.txt records the config from before this click's edits.
-            setConfig();
+            if (!setConfig())
+            {
+                return;
+            }
 
           
             try
