@@ -20,7 +20,7 @@ namespace ToTarGzConverter
         /// Built from the working directory when the class loads, so it follows whatever folder the
         /// tool was started from.
         /// </summary>
-        public static readonly string saveFile = Directory.GetCurrentDirectory() + "\\save.xml";
+        public static readonly string saveFile = Directory.GetCurrentDirectory() + "\\save";
 
         /// <summary>
         /// Defaults place everything in the working directory and tick its "opt" and "etc"

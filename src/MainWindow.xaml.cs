@@ -28,9 +28,8 @@ namespace ToTarGzConverter
             ResizeMode = ResizeMode.NoResize;
             pb_progress.IsIndeterminate = false;
 
-            // The check targets "save.xml" while Save and Load use "save", so the two files are
-            // separate.
-            if (File.Exists(Config.saveFile))
+            // Writes the defaults to a missing save file.
+            if (!File.Exists(Config.saveFile))
             {
                 Config.Save(new Config());
             }
