@@ -202,7 +202,7 @@ namespace ToTarGzConverter
         private void CreateTarGZ(string tgzFilename, string[] sourceDirectory, string rootDirectory)
         {
 
-            Console.WriteLine("Converting File: " + sourceDirectory);
+            Console.WriteLine("Converting File: " + string.Join(", ", sourceDirectory));
 
             System.IO.Stream outStream = System.IO.File.Create(tgzFilename);
             System.IO.Stream gzoStream = new GZipOutputStream(outStream);
