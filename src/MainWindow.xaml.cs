@@ -49,8 +49,8 @@ namespace ToTarGzConverter
         }
 
         /// <summary>
-        /// Rebuilds the checkbox list from the current source path; GetDirectories throws if the
-        /// path does not exist.
+        /// Rebuilds the checkbox list from the current source path; a missing path gives an empty
+        /// list.
         /// </summary>
         private void loadDirs()
         {
@@ -60,7 +60,7 @@ namespace ToTarGzConverter
 
 
 
-            foreach (string p in GetDirectories(tb_inputPath.Text))
+            foreach (string p in Exists(tb_inputPath.Text) ? GetDirectories(tb_inputPath.Text) : new string[0])
             {
                 CheckBox cb = new CheckBox();
                 // The shown label keeps the leading backslash, e.g. "\opt".
