@@ -102,7 +102,7 @@ namespace ToTarGzConverter
                 StackPanel container = sv_Dirs.Content as StackPanel;
                 foreach (CheckBox cb in container.Children)
                 {
-                    if (cb.IsChecked.Value as bool? == true)
+                    if (cb.IsChecked.Value)
                     {
                         UserInput.Add(cb.Tag as string);
                     }
