@@ -93,7 +93,7 @@ namespace ToTarGzConverter
                     string[] lines = File.ReadAllLines("save");
                     string ip = lines[0];
                     string op = lines[1];
-                    string ope = lines[2];
+                    string on = lines[2];
                     List<string> list = new List<string>();
                     // Every line after the third is a ticked folder, so the order written by Save
                     // must be kept.
@@ -101,8 +101,7 @@ namespace ToTarGzConverter
                     {
                         list.Add(lines[i]);
                     }
-                    Config config = new Config(ip, op, ope, list);
-                    return config;
+                    return new Config(ip, op, on, list);
                 }
                 return new Config();
             }

@@ -36,11 +36,9 @@ namespace ToTarGzConverter
 
             config = Config.Load();
 
-            string line = config.OutputName;
-
             // Strips the target folder and extension to show only the bare name; setConfig adds
             // both back, e.g. "C:\out\Update.tar.gz" shows as "Update".
-            tb_fileName.Text = line.Replace(config.OutputPath + "\\", "").Replace(".tar.gz", "");
+            tb_fileName.Text = config.OutputName.Replace(config.OutputPath + "\\", "").Replace(".tar.gz", "");
             tb_inputPath.Text = config.InputPath;
             tb_ouputPath.Text = config.OutputPath;
 
