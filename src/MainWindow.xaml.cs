@@ -195,12 +195,12 @@ namespace ToTarGzConverter
         /// Creates a tar.gz file from the passed source directories
         /// </summary>
         /// <param name="tgzFilename"></param>
-        /// <param name="sourceDirectory"></param>
+        /// <param name="sourceDirectories"></param>
         /// <param name="rootDirectory"></param>
-        private void CreateTarGZ(string tgzFilename, string[] sourceDirectory, string rootDirectory)
+        private void CreateTarGZ(string tgzFilename, string[] sourceDirectories, string rootDirectory)
         {
 
-            Console.WriteLine("Converting File: " + string.Join(", ", sourceDirectory));
+            Console.WriteLine("Converting File: " + string.Join(", ", sourceDirectories));
 
             System.IO.Stream outStream = System.IO.File.Create(tgzFilename);
             System.IO.Stream gzoStream = new GZipOutputStream(outStream);
@@ -214,7 +214,7 @@ namespace ToTarGzConverter
             if (tarArchive.RootPath.EndsWith("/"))
                 tarArchive.RootPath = tarArchive.RootPath.Remove(tarArchive.RootPath.Length - 1);
 
-            foreach (string el in sourceDirectory)
+            foreach (string el in sourceDirectories)
             {
                 AddDirectoryFilesToTar(tarArchive, el, true);
             }
